@@ -271,9 +271,9 @@ namespace Autodesk.Common.IO
                 // but later mappings still get a chance to override it.
                 foreach (var mapping in mappings)
                 {
-                    // The source is trimmed at both ends and one separator added back, so a
+                    // The source is trimmed at its end and one separator added back, so a
                     // mapping for C:\x matches C:\x\... but not C:\xy.
-                    var source = Directory.Trim(mapping.Source, delimiter);
+                    var source = mapping.Source.TrimEnd(Path.DirectorySeparatorChar);
                     // The "*" source matches any path by stripping its root. It is not given a
                     // separator.
                     var isWild = source.Equals("*", StringComparison.OrdinalIgnoreCase);
@@ -284,8 +284,8 @@ namespace Autodesk.Common.IO
 
                     var destination = Directory.Trim(mapping.Destination, delimiter);
 
-                    // The source has had its leading separator trimmed. A source written as \x
-                    // therefore becomes x\ and only matches paths that start with x\.
+                    // The source keeps its leading separator, so a source written as \x
+                    // matches paths that start with \x\.
                     if (fullPath.StartsWith(source, StringComparison.OrdinalIgnoreCase))
                     {
                         relativePath = TryShortenPathWithMappings(
@@ -483,7 +483,7 @@ namespace Autodesk.Common.IO
                 throw new ArgumentException("path must be rooted", nameof(candidateFileOrFolder));
             }
 
-            if (!Path.IsPathRooted(fileOrFolderToCheck))
+            if (!Path.IsPathRooted(folderName))
             {
                 throw new ArgumentException("path must be rooted", nameof(parentFolder));
             }
@@ -535,8 +535,7 @@ namespace Autodesk.Common.IO
                 var folders = path.Split(new[] { backSlash }, StringSplitOptions.None);
                 var parentStringLength = path.Length;
 
-                // The running length subtracts only the folder name, not its separator. The result
-                // can still exceed the limit by up to one character per remaining separator.
+                // The running length subtracts each folder name with its separator.
                 while (parentStringLength > maxPathLength)
                 {
                     // The last segment is never removed, even if it alone is longer than the
@@ -547,7 +546,7 @@ namespace Autodesk.Common.IO
                     }
 
                     // remove the folder but put a back slash back.
-                    parentStringLength -= folders[0].Length;
+                    parentStringLength -= folders[0].Length + backSlash.Length;
                     folders = folders.Skip(1).ToArray();
                 }
 
@@ -737,7 +736,7 @@ namespace Autodesk.Common.IO
 
             // Paths containing ".." can point below or above the base depending on the specifics of the path
             // To find out we need to enumerate all logical path parts to figure out if we end below or above the base at the end
-            if ((p.IndexOf('.') > 0) && p.Contains(".."))
+            if ((p.IndexOf('.') >= 0) && p.Contains(".."))
             {
                 // Forward slashes are mapped to backslashes, so both kinds of separator split
                 // segments.
