@@ -34,8 +34,7 @@ namespace Autodesk.Common.IO
             // A name already in the trash gets a numbered variant, so no trashed file is overwritten.
             var name = Path.GetFileName(fullPath);
             for (var i = 2; System.IO.File.Exists(Path.Combine(infoFolder, name + ".trashinfo"))
-                || System.IO.File.Exists(Path.Combine(filesFolder, name))
-                || System.IO.Directory.Exists(Path.Combine(filesFolder, name)); i++)
+                || Path.Exists(Path.Combine(filesFolder, name)); i++)
             {
                 name = Path.GetFileNameWithoutExtension(fullPath) + "." + i + Path.GetExtension(fullPath);
             }
