@@ -95,6 +95,9 @@ namespace Autodesk.Common.Tests
 
             Assert.Equal("docs/a.txt", Directory.RemovePathRoot(Path.Combine(home, "docs", "a.txt")));
             Assert.Equal("opt/x", Directory.RemovePathRoot("/opt/x"));
+            Assert.Equal(
+                Path.Combine(home.TrimStart(Path.DirectorySeparatorChar) + "x", "a.txt"),
+                Directory.RemovePathRoot(Path.Combine(home + "x", "a.txt")));
         }
 
         [Fact]
@@ -167,6 +170,21 @@ namespace Autodesk.Common.Tests
             Assert.True(System.IO.File.Exists(kept));
             Assert.False(System.IO.File.Exists(Path.Combine(tree, "a.txt")));
             Assert.True(filesNotDeleted.SetEquals(new[] { kept, Path.Combine(tree, "sub"), tree }));
+
+            // A kept file whose name starts with a folder's name does not keep that folder.
+            var other = MakeTree("other");
+            var besideSub = Path.Combine(other, "sub.txt");
+            System.IO.File.WriteAllText(besideSub, "c");
+
+            Directory.DeleteDirectoryWithReadOnlyFiles(
+                other,
+                true,
+                false,
+                (file, notDeleted, data) => file == besideSub ? Directory.DeleteFilterResult.DoNotDelete : Directory.DeleteFilterResult.DeletePermanently,
+                null,
+                null);
+
+            Assert.False(System.IO.Directory.Exists(Path.Combine(other, "sub")));
         }
 
         [Fact]

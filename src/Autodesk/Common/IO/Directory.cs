@@ -572,8 +572,9 @@ namespace Autodesk.Common.IO
             // remove "documents and settings/username"
             var userRoot = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
             // The user profile prefix is removed first, so paths under different users' profiles
-            // reduce to the same relative form.
-            if (relativePath.StartsWith(userRoot, StringComparison.OrdinalIgnoreCase))
+            // reduce to the same relative form. It must end at a separator, so C:\Users\bobby is
+            // not taken as under C:\Users\bob.
+            if ((relativePath + Path.DirectorySeparatorChar).StartsWith(userRoot + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 relativePath = relativePath.Remove(0, userRoot.Length).TrimStart(Path.DirectorySeparatorChar);
             }
@@ -1036,7 +1037,7 @@ namespace Autodesk.Common.IO
                 }
 
                 // Only remove the directory if we want and the filter is ok if the directory is empty.
-                if (!contentsOnly && !filesNotDeleted.Any(f => f.StartsWith(path, StringComparison.OrdinalIgnoreCase)))
+                if (!contentsOnly && !filesNotDeleted.Any(f => f.StartsWith(path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase)))
                 {
                     if (!DirectoryDelete(path, logger, nameof(DeleteDirectoryWithReadOnlyFiles)))
                     {
