@@ -75,9 +75,9 @@ namespace Autodesk.Common.IO
         private static readonly char[] InvalidCharsForRelativePaths = Path.GetInvalidPathChars();
 
         /// <summary>
-        /// This is the platform directory separator, a backslash on Windows despite the name.
+        /// This is the platform directory separator, a backslash on Windows.
         /// </summary>
-        private static readonly char[] BackSlash = new[] { Path.DirectorySeparatorChar };
+        private static readonly char[] DirectorySeparator = new[] { Path.DirectorySeparatorChar };
 
         /// <summary>
         /// Gets path on disk to a given path relative to the given root path.
@@ -489,8 +489,8 @@ namespace Autodesk.Common.IO
             }
 
             // strip off an existing path separator in order to check size
-            fileOrFolderToCheck = fileOrFolderToCheck.TrimEnd(BackSlash);
-            folderName = folderName.TrimEnd(BackSlash);
+            fileOrFolderToCheck = fileOrFolderToCheck.TrimEnd(DirectorySeparator);
+            folderName = folderName.TrimEnd(DirectorySeparator);
 
             // A path at or near MaxPath gets no trailing separator. The StartsWith check can then
             // give a different result for it.
@@ -530,9 +530,9 @@ namespace Autodesk.Common.IO
 
             if (path.Length > maxPathLength)
             {
-                var backSlash = Path.DirectorySeparatorChar.ToString(CultureInfo.InvariantCulture);
+                var delimiter = Path.DirectorySeparatorChar.ToString(CultureInfo.InvariantCulture);
                 // Empty segments are kept, so a leading separator produces an empty first folder.
-                var folders = path.Split(new[] { backSlash }, StringSplitOptions.None);
+                var folders = path.Split(new[] { delimiter }, StringSplitOptions.None);
                 var parentStringLength = path.Length;
 
                 // The running length subtracts each folder name with its separator.
@@ -546,12 +546,12 @@ namespace Autodesk.Common.IO
                     }
 
                     // remove the folder but put a back slash back.
-                    parentStringLength -= folders[0].Length + backSlash.Length;
+                    parentStringLength -= folders[0].Length + delimiter.Length;
                     folders = folders.Skip(1).ToArray();
                 }
 
                 // Leading folders are dropped. For example, a\bb\ccc with limit 5 gives ccc.
-                path = string.Join(backSlash, folders);
+                path = string.Join(delimiter, folders);
             }
 
             return path;
