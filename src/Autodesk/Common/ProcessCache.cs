@@ -72,7 +72,7 @@ namespace Autodesk.Common
             if (process.HasExited)
             {
                 // clean up the exited process...
-                _idToProcess.TryRemove(processId, out var removed);
+                _idToProcess.TryRemove(processId, out _);
                 return null;
             }
 
@@ -94,7 +94,7 @@ namespace Autodesk.Common
                 process.Exited += (sender, e) =>
                 {
                     // clean up exited process...
-                    _idToProcess.TryRemove(processId, out var removed);
+                    _idToProcess.TryRemove(processId, out _);
                 };
 
                 // skip exited processes

@@ -148,13 +148,12 @@ namespace Autodesk.Common.IO
             int maxPathLength)
         {
             // The mappings-used flag is not needed by this overload and is discarded.
-            bool mappingsUsed;
             return RelativePathFromFullPath(
                 root,
                 fullPath,
                 mappings,
                 new RelativePath(""),
-                out mappingsUsed,
+                out _,
                 maxPathLength);
         }
 
@@ -363,13 +362,12 @@ namespace Autodesk.Common.IO
             int maxPathLength)
         {
             // Returns null rather than throwing when the path is neither under root nor mapped.
-            bool mappingsUsed;
             return TryGetRelativePathFromFullPath(
                 root,
                 fullPath,
                 mappings,
                 new RelativePath(""),
-                out mappingsUsed,
+                out _,
                 maxPathLength);
         }
         
