@@ -642,8 +642,6 @@ namespace Autodesk.Common.IO
             // go through each mapping, seeing if it will get us where we want to go.
             foreach (var mapping in mappings)
             {
-                // The RelativePath and Mapping types are not defined here, so their behaviour
-                // beyond this use is not asserted.
                 var target = new RelativePath(mapping.Destination);
                 var source = new RelativePath(mapping.Source);
 
